@@ -1,0 +1,9 @@
+using System.Runtime.Serialization;
+
+namespace BackupContracts.Tasks
+{
+    [KnownType(typeof(Sql.SqlBackupTaskAction))]
+    public class TaskAction:ModelBase
+    {
+    }
+}

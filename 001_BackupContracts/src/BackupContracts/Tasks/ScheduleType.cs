@@ -1,0 +1,10 @@
+namespace BackupContracts.Tasks
+{
+    public enum ScheduleType
+    {
+        OneTime,
+        Daily,
+        Weekly,
+        Monthly
+    }
+}

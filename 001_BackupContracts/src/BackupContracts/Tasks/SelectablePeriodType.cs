@@ -1,0 +1,9 @@
+namespace BackupContracts.Tasks
+{
+    public enum SelectablePeriodType
+    {
+        DayOfWeek,
+        Day,
+        Month
+    }
+}

@@ -12,7 +12,7 @@ namespace Silverlight
         {
             InitializeComponent();
 
-            ScheduleTypeCombo.Items.Add(ScheduleType.Once);
+            ScheduleTypeCombo.Items.Add(ScheduleType.OneTime);
             ScheduleTypeCombo.Items.Add(ScheduleType.Daily);
             ScheduleTypeCombo.Items.Add(ScheduleType.Weekly);
             ScheduleTypeCombo.Items.Add(ScheduleType.Monthly);
@@ -47,7 +47,7 @@ namespace Silverlight
 
             switch (Model.ScheduleType)
             {
-                case ScheduleType.Once:
+                case ScheduleType.OneTime:
                     // No additional options
                     break;
                 case ScheduleType.Daily:

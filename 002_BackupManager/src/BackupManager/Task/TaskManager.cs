@@ -214,13 +214,13 @@ namespace BackupManager.Tasks
         {
             switch (schedule.ScheduleType)
             {
-                case ScheduleType.OptOnlyOnce:
+                case ScheduleType.OneTime:
                     return schedule.Start.UtcDateTime <= currentDateTime.UtcDateTime && schedule.LastExecution == null;
-                case ScheduleType.OptDaily:
+                case ScheduleType.Daily:
                     return schedule.Start.UtcDateTime <= currentDateTime.UtcDateTime && (schedule.Start.UtcDateTime.TimeOfDay <= currentDateTime.UtcDateTime.TimeOfDay || schedule.LastExecution == null) && (schedule.LastExecution == null || (currentDateTime.UtcDateTime - schedule.LastExecution.Value).TotalDays >= schedule.RecurEveryX);
-                case ScheduleType.OptWeekly:
+                case ScheduleType.Weekly:
                     return schedule.Start.UtcDateTime <= currentDateTime.UtcDateTime && (schedule.Start.UtcDateTime.TimeOfDay <= currentDateTime.UtcDateTime.TimeOfDay || schedule.LastExecution == null) && schedule.DaysOfWeek.Any(d => d.Selected && d.Id == (int)currentDateTime.UtcDateTime.DayOfWeek) && (schedule.LastExecution == null || (currentDateTime.UtcDateTime - schedule.LastExecution.Value).TotalDays / 7 >= schedule.RecurEveryX);
-                case ScheduleType.OptMonthly:
+                case ScheduleType.Monthly:
                     return schedule.Start.UtcDateTime <= currentDateTime.UtcDateTime && (schedule.Start.UtcDateTime.TimeOfDay <= currentDateTime.UtcDateTime.TimeOfDay || schedule.LastExecution == null) && schedule.Days.Any(d => d.Selected && d.Id == currentDateTime.UtcDateTime.Day) && schedule.Months.Any(d => d.Selected && d.Id == currentDateTime.UtcDateTime.Month) && (schedule.LastExecution == null || (currentDateTime.UtcDateTime - schedule.LastExecution.Value).TotalDays >= 1);
                 default:
                     break;

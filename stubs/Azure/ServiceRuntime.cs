@@ -1,0 +1,134 @@
+// Stand-in for the Azure role runtime (Microsoft.WindowsAzure.ServiceRuntime, Diagnostics and
+// Configuration): the role host stand-in (stubs/RoleHost) hands RoleEnvironment the role's settings
+// and a folder for each local resource; diagnostics configuration is kept but transferred nowhere.
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Threading;
+
+namespace Microsoft.WindowsAzure.ServiceRuntime
+{
+    public class LocalResource
+    {
+        public string Name { get; set; }
+        public string RootPath { get; set; }
+    }
+
+    public static class RoleEnvironment
+    {
+        private static IDictionary<string, string> _Settings;
+        private static IDictionary<string, string> _LocalResources;
+
+        public static bool IsAvailable { get { return _Settings != null; } }
+
+        /// <summary>Called by the role host stand-in with the role's settings and local resource folders.</summary>
+        public static void Initialize(IDictionary<string, string> settings, IDictionary<string, string> localResources)
+        {
+            _Settings = settings;
+            _LocalResources = localResources;
+        }
+
+        public static string GetConfigurationSettingValue(string configurationSettingName)
+        {
+            string value;
+            if (!IsAvailable || !_Settings.TryGetValue(configurationSettingName, out value))
+                throw new RoleEnvironmentException("Setting not found: " + configurationSettingName);
+            return value;
+        }
+
+        public static LocalResource GetLocalResource(string localResourceName)
+        {
+            string path;
+            if (!IsAvailable || !_LocalResources.TryGetValue(localResourceName, out path))
+                throw new RoleEnvironmentException("Local resource not found: " + localResourceName);
+            return new LocalResource { Name = localResourceName, RootPath = path };
+        }
+    }
+
+    public class RoleEnvironmentException : Exception
+    {
+        public RoleEnvironmentException(string message) : base(message)
+        {
+        }
+    }
+
+    public abstract class RoleEntryPoint
+    {
+        public virtual bool OnStart()
+        {
+            return true;
+        }
+
+        public virtual void Run()
+        {
+            Thread.Sleep(Timeout.Infinite);
+        }
+
+        public virtual void OnStop()
+        {
+        }
+    }
+}
+
+namespace Microsoft.WindowsAzure.Diagnostics
+{
+    public class DirectoryConfiguration
+    {
+        public string Container { get; set; }
+        public int DirectoryQuotaInMB { get; set; }
+        public string Path { get; set; }
+    }
+
+    public class DirectoriesBufferConfiguration
+    {
+        public DirectoriesBufferConfiguration()
+        {
+            DataSources = new List<DirectoryConfiguration>();
+        }
+
+        public TimeSpan ScheduledTransferPeriod { get; set; }
+        public IList<DirectoryConfiguration> DataSources { get; private set; }
+    }
+
+    public class DiagnosticMonitorConfiguration
+    {
+        public DiagnosticMonitorConfiguration()
+        {
+            Directories = new DirectoriesBufferConfiguration();
+        }
+
+        public DirectoriesBufferConfiguration Directories { get; private set; }
+    }
+
+    public static class DiagnosticMonitor
+    {
+        public static DiagnosticMonitorConfiguration GetDefaultInitialConfiguration()
+        {
+            return new DiagnosticMonitorConfiguration();
+        }
+    }
+}
+
+namespace Microsoft.WindowsAzure
+{
+    using Microsoft.WindowsAzure.ServiceRuntime;
+
+    public static class CloudConfigurationManager
+    {
+        /// <summary>The role's setting where the role runtime has one, else the appSettings value.</summary>
+        public static string GetSetting(string name)
+        {
+            if (RoleEnvironment.IsAvailable)
+            {
+                try
+                {
+                    return RoleEnvironment.GetConfigurationSettingValue(name);
+                }
+                catch (RoleEnvironmentException)
+                {
+                }
+            }
+            return ConfigurationManager.AppSettings[name];
+        }
+    }
+}

@@ -26,10 +26,14 @@ fi
 
 # Host names of the cloud services, each on its own loopback address.
 hosts="127.0.0.2 $account.blob.core.windows.net
-127.0.0.3 $account.table.core.windows.net"
+127.0.0.3 $account.table.core.windows.net
+127.0.0.4 download.microsoft.com"
 { sed '/# backupmanager-stubs begin/,/# backupmanager-stubs end/d' /etc/hosts
   echo "# backupmanager-stubs begin"; echo "$hosts"; echo "# backupmanager-stubs end"; } > "$run/hosts"
 cat "$run/hosts" > /etc/hosts
+
+# msiexec.exe stand-in, found on the PATH by Process.Start.
+ln -sf "$here/msiexec.exe" /usr/local/bin/msiexec.exe
 
 # start NAME COMMAND...: starts a stand-in unless it runs already.
 start() {
@@ -50,3 +54,5 @@ start azurite node "$(npm root -g)/azurite/dist/src/azurite.js" --disableTelemet
   --blobHost 127.0.0.2 --blobPort 443 --tableHost 127.0.0.3 --tablePort 443 --queueHost 127.0.0.1 --queuePort 10001
 wait_port 127.0.0.2 443
 wait_port 127.0.0.3 443
+start fileserver python3 "$here/fileserver.py" 127.0.0.4 "$run/server.crt" "$run/server.key"
+wait_port 127.0.0.4 443

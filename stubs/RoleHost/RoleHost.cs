@@ -5,6 +5,7 @@
 // when it is stopped (Ctrl+C).
 //   usage: RoleHost.exe ROLE_DIRECTORY PORT DATA_DIRECTORY
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
@@ -58,6 +59,8 @@ namespace RoleHost
             var address = new Uri(string.Format("http://127.0.0.1:{0}/{1}", port, Path.GetFileName(svcFile)));
             _ServiceHost = new ServiceHost(Type.GetType(serviceType, true), address);
             _ServiceHost.Open();
+            // As IIS-hosted WCF does; Mono's WCF itself sends the configured trace sources nothing.
+            Trace(TraceEventType.Information, "ServiceHost opened: {0} at {1}", serviceType, address);
 
             _Role = new WebRole.WebRole();
             if (!_Role.OnStart())
@@ -71,6 +74,14 @@ namespace RoleHost
         {
             _Role.OnStop();
             _ServiceHost.Close();
+            Trace(TraceEventType.Information, "ServiceHost closed: {0}", _ServiceHost.Description.ServiceType);
+        }
+
+        private static void Trace(TraceEventType eventType, string format, params object[] args)
+        {
+            var source = new TraceSource("System.ServiceModel");
+            source.TraceEvent(eventType, 0, format, args);
+            source.Flush();
         }
 
         public static void Main(string[] args)

@@ -1,8 +1,9 @@
 #!/usr/bin/env bash
 # Starts the stand-ins that replace the hosts the program talks to (idempotent; loopback only):
 # a local certificate authority trusted by the system and by Mono, the cloud host names mapped to
-# loopback addresses in /etc/hosts, and Azurite serving the storage account's blob and table
-# endpoints over HTTPS. Run as root. State (certificates, data, logs) is kept in stubs/.run.
+# loopback addresses in /etc/hosts, Azurite serving the storage account's blob and table endpoints
+# over HTTPS, the download server, the msiexec stand-in and the SQL Azure stand-in. Run as root.
+# State (certificates, data, logs) is kept in stubs/.run.
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 run="$here/.run"
@@ -27,7 +28,8 @@ fi
 # Host names of the cloud services, each on its own loopback address.
 hosts="127.0.0.2 $account.blob.core.windows.net
 127.0.0.3 $account.table.core.windows.net
-127.0.0.4 download.microsoft.com"
+127.0.0.4 download.microsoft.com
+$(python3 -c 'import json, sys; [print("127.0.0.5 %s.database.windows.net" % name) for name in json.load(open(sys.argv[1]))]' "$here/sqlservers.json")"
 { sed '/# backupmanager-stubs begin/,/# backupmanager-stubs end/d' /etc/hosts
   echo "# backupmanager-stubs begin"; echo "$hosts"; echo "# backupmanager-stubs end"; } > "$run/hosts"
 cat "$run/hosts" > /etc/hosts
@@ -56,3 +58,5 @@ wait_port 127.0.0.2 443
 wait_port 127.0.0.3 443
 start fileserver python3 "$here/fileserver.py" 127.0.0.4 "$run/server.crt" "$run/server.key"
 wait_port 127.0.0.4 443
+start sqlserver python3 "$here/sqlserver.py" 127.0.0.5 "$run/server.crt" "$run/server.key" "$here/sqlservers.json" "$run/sql"
+wait_port 127.0.0.5 1433

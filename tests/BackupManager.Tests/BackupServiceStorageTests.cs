@@ -127,6 +127,7 @@ namespace BackupManager.Tests
             Assert.Equal(new[] { 1, 5 }, listed.Schedules[0].DaysOfWeekIds.OrderBy(i => i));
 
             _Service.DeleteTask(task.Id);
+            _Service.DeleteSqlServer(server.Id);
             Assert.DoesNotContain(_Service.ListTasks(), t => t.Id == task.Id);
         }
     }

@@ -43,7 +43,9 @@ namespace BackupManager.Tests
                 dataSource.User = "intruder";
                 dataSource.Password = ConfigManager.Instance.AuthenticationPassword;
                 Assert.False(dataSource.AuthenticateAsync().Result);
-                Assert.Contains(new BackupManager.Services.BackupService().ListSqlServers(), s => s.Id == server.Id);
+                var service = new BackupManager.Services.BackupService();
+                Assert.Contains(service.ListSqlServers(), s => s.Id == server.Id);
+                service.DeleteSqlServer(server.Id);
             }
             finally
             {

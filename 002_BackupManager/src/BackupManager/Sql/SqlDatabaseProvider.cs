@@ -376,6 +376,7 @@ namespace BackupManager.Sql
             catch (Exception ex)
             {
                 InsertBackupLog(sqlDatabaseBackup, "Error", string.Format("Error copying database to '{0}'.", databaseCopy), storageAccount, ex);
+                throw;
             }
 
             return false;
@@ -513,7 +514,7 @@ namespace BackupManager.Sql
                     while (blobs.Count > maxHistory)
                     {
                         var del = blobs.FirstOrDefault();
-                        var delBlob = blobContainer.GetBlockBlobReference(del.Uri.ToString());
+                        var delBlob = (CloudBlockBlob)del;
                         delBlob.Delete();
                         blobs.Remove(del);
                     }
@@ -540,7 +541,7 @@ namespace BackupManager.Sql
             var model = new BackupLogEntity()
             {
                 PartitionKey = string.Format("{0}|{1}|{2}", sqlDatabaseBackup.Database.Server.Name, sqlDatabaseBackup.Database.Name, sqlDatabaseBackup.Id),
-                RowKey = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"),
+                RowKey = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fffffff"),
                 Message = message,
                 MessageCategory = messageCategory,
                 Exception = string.Format("{0}", exception)

@@ -23,11 +23,6 @@ namespace BackupManager.Tests
             _Role = role;
         }
 
-        private SqlDatabaseProvider Provider
-        {
-            get { return new SqlDatabaseProvider(_Role.StorageAccount, ConfigManager.Instance.EncryptionKey); }
-        }
-
         [Fact]
         public void SqlServersKeepTheirPasswordEncryptedAndHidden()
         {
@@ -41,7 +36,7 @@ namespace BackupManager.Tests
             Assert.Null(listed.Password);
 
             _Service.UpsertSqlServer(new SqlServer() { Id = server.Id, Name = server.Name, User = "other" });
-            var edited = Provider.GetServer(server.Id);
+            var edited = _Role.SqlProvider.GetServer(server.Id);
             Assert.Equal("other", edited.User);
             Assert.Equal("S3cret!", edited.Password);
 
@@ -55,7 +50,7 @@ namespace BackupManager.Tests
             string serverName = RoleFixture.NewName("srv");
             var server = new SqlServer() { Name = serverName };
             var database = new SqlDatabase() { Server = server, Name = "sales", Status = "Backup Ready", LastBackup = new DateTimeOffset(2026, 1, 2, 3, 4, 5, TimeSpan.Zero) };
-            var provider = Provider;
+            var provider = _Role.SqlProvider;
             provider.UpsertDatabase(database);
             provider.UpsertDatabase(new SqlDatabase() { Server = new SqlServer() { Name = serverName + "x" }, Name = "sales" });
             var backup = new SqlDatabaseBackup() { Database = database, Id = Guid.NewGuid().ToString(), Start = database.LastBackup, Status = "Backup in progress" };

@@ -30,6 +30,11 @@ namespace BackupManager.Tests
             get { return CloudStorageAccount.Parse(ConfigManager.Instance.StorageConnectionString); }
         }
 
+        public BackupManager.Sql.SqlDatabaseProvider SqlProvider
+        {
+            get { return new BackupManager.Sql.SqlDatabaseProvider(StorageAccount, ConfigManager.Instance.EncryptionKey); }
+        }
+
         public static string NewName(string prefix)
         {
             return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);

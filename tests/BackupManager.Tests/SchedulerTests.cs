@@ -81,7 +81,7 @@ namespace BackupManager.Tests
         [Fact]
         public void UnfinishedBackupsOlderThanAnHourAreClosed()
         {
-            var provider = new SqlDatabaseProvider(_Role.StorageAccount, ConfigManager.Instance.EncryptionKey);
+            var provider = _Role.SqlProvider;
             var server = new SqlServer() { Name = RoleFixture.NewName("srv") };
             var stale = new SqlDatabaseBackup() { Id = Guid.NewGuid().ToString(), Start = DateTimeOffset.UtcNow.AddHours(-2), Status = "Backup in progress",
                 Database = new SqlDatabase() { Server = server, Name = "sales", Status = "Backup in progress" } };

@@ -35,11 +35,6 @@ namespace BackupManager.Tests
             _Role = role;
         }
 
-        private SqlDatabaseProvider Provider
-        {
-            get { return new SqlDatabaseProvider(_Role.StorageAccount, ConfigManager.Instance.EncryptionKey); }
-        }
-
         private SqlServer RegisterServer(string password = _Password)
         {
             string id = password == _Password ? "tests-" + _Server : Guid.NewGuid().ToString();
@@ -87,18 +82,18 @@ namespace BackupManager.Tests
             var blob = (CloudBlockBlob)container.ListBlobs(_Server + "/shop/", true).Single();
             using (var zip = new ZipArchive(blob.OpenRead()))
                 Assert.Contains("Customers", new StreamReader(zip.GetEntry("model.xml").Open()).ReadToEnd());
-            var database = Provider.ListDatabases(_Server).Single(d => d.Name == "shop");
+            var database = _Role.SqlProvider.ListDatabases(_Server).Single(d => d.Name == "shop");
             Assert.Equal("Backup Ready", database.Status);
             Assert.True(database.LastBackup > started);
-            var backup = Provider.ListDatabaseBackups(_Server, "shop").Single(b => b.Start > started);
+            var backup = _Role.SqlProvider.ListDatabaseBackups(_Server, "shop").Single(b => b.Start > started);
             Assert.Equal(blob.Uri.ToString(), backup.BackupUrl);
             Assert.NotNull(backup.Finish);
-            var logs = Provider.ListDatabaseBackupLogs(_Server, "shop", backup.Id).Select(l => l.Message).ToList();
+            var logs = _Role.SqlProvider.ListDatabaseBackupLogs(_Server, "shop", backup.Id).Select(l => l.Message).ToList();
             Assert.Contains(logs, m => m.StartsWith("Copying 'shop'"));
             Assert.Contains(logs, m => m == "Exporting data from database: Completed");
             Assert.Contains(logs, m => m.StartsWith("Backup uploaded to blob"));
             Assert.Contains(logs, m => m.EndsWith("_SqlStrBkp' deleted."));
-            Assert.DoesNotContain(Provider.FetchDatabases(RegisterServer().Id), d => d.Name.Contains("_Bkp_"));
+            Assert.DoesNotContain(_Role.SqlProvider.FetchDatabases(RegisterServer().Id), d => d.Name.Contains("_Bkp_"));
 
             _Service.CopyAndBackupToBlob(_Server, "shop", _Login, _Password, "devstoreaccount1", key, container.Name, 2);
             _Service.CopyAndBackupToBlob(_Server, "shop", _Login, _Password, "devstoreaccount1", key, container.Name, 2);
@@ -115,10 +110,10 @@ namespace BackupManager.Tests
 
             _Service.CopyAndBackupToBlob(_Server, "nosuchdb", _Login, _Password, "devstoreaccount1", key, "missingdb", 2);
 
-            Assert.Equal("Backup Error", Provider.ListDatabases(_Server).Single(d => d.Name == "nosuchdb").Status);
-            var backup = Provider.ListDatabaseBackups(_Server, "nosuchdb").OrderBy(b => b.Start).Last();
+            Assert.Equal("Backup Error", _Role.SqlProvider.ListDatabases(_Server).Single(d => d.Name == "nosuchdb").Status);
+            var backup = _Role.SqlProvider.ListDatabaseBackups(_Server, "nosuchdb").OrderBy(b => b.Start).Last();
             Assert.Equal("Backup Error", backup.Status);
-            Assert.Contains(Provider.ListDatabaseBackupLogs(_Server, "nosuchdb", backup.Id), l => l.MessageCategory == "Error" && l.Exception.Contains("nosuchdb"));
+            Assert.Contains(_Role.SqlProvider.ListDatabaseBackupLogs(_Server, "nosuchdb", backup.Id), l => l.MessageCategory == "Error" && l.Exception.Contains("nosuchdb"));
         }
 
         [Fact]
@@ -144,7 +139,7 @@ namespace BackupManager.Tests
             }
 
             Assert.Single(BackupBlobs(container, "hr").Except(before));
-            Assert.Equal("Backup Ready", Provider.ListDatabases(_Server).Single(d => d.Name == "hr").Status);
+            Assert.Equal("Backup Ready", _Role.SqlProvider.ListDatabases(_Server).Single(d => d.Name == "hr").Status);
         }
 
         [Fact]
@@ -164,9 +159,9 @@ namespace BackupManager.Tests
                     cmd.ExecuteNonQuery();
                 }
 
-                Provider.DeleteUnfinishedSqlBackupCopies();
+                _Role.SqlProvider.DeleteUnfinishedSqlBackupCopies();
 
-                var names = Provider.FetchDatabases(server.Id).Select(d => d.Name).ToList();
+                var names = _Role.SqlProvider.FetchDatabases(server.Id).Select(d => d.Name).ToList();
                 Assert.DoesNotContain(stale, names);
                 Assert.Contains(fresh, names);
                 Assert.Contains("shop", names);

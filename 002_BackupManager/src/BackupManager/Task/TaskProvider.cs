@@ -78,12 +78,15 @@ namespace BackupManager.Tasks
         {
             var entity = CreateContext().GetEntity(_TaskPartitionKey, task.Id);
             if (entity != null)
-            {
-                task.Name = entity.Name;
-                task.Enabled = entity.Enabled;
-                task.LastExecution = TableStorageHelper.DateTimeToNullableDateTimeOffset(entity.LastExecution);
-                task.LastExecutionStart = TableStorageHelper.DateTimeToNullableDateTimeOffset(entity.LastExecutionStart);
-            }
+                CopyValues(entity, task);
+        }
+
+        private static void CopyValues(TaskEntity entity, Task task)
+        {
+            task.Name = entity.Name;
+            task.Enabled = entity.Enabled;
+            task.LastExecution = TableStorageHelper.DateTimeToNullableDateTimeOffset(entity.LastExecution);
+            task.LastExecutionStart = TableStorageHelper.DateTimeToNullableDateTimeOffset(entity.LastExecutionStart);
         }
 
         public void DeleteTask(string taskId)
@@ -93,14 +96,8 @@ namespace BackupManager.Tasks
 
         private static Task EntityToModel(TaskEntity entity)
         {
-            var task = new Task()
-            {
-                Id = entity.RowKey,
-                Name = entity.Name,
-                Enabled = entity.Enabled,
-                LastExecution = TableStorageHelper.DateTimeToNullableDateTimeOffset(entity.LastExecution),
-                LastExecutionStart = TableStorageHelper.DateTimeToNullableDateTimeOffset(entity.LastExecutionStart)
-            };
+            var task = new Task() { Id = entity.RowKey };
+            CopyValues(entity, task);
 
             if (!string.IsNullOrEmpty(entity.Actions))
             {
@@ -157,14 +154,11 @@ namespace BackupManager.Tasks
             return CreateContext().CreateQuery()
                 .Where(entity => entity.PartitionKey == _MaintenancePartitionKey)
                 .ToList()
-                .Select(entity => new MaintenanceTask()
+                .Select(entity =>
                 {
-                    Id = entity.RowKey,
-                    Name = entity.Name,
-                    Enabled = entity.Enabled,
-                    RepeatEveryXMinutes = entity.RepeatEveryXMinutes,
-                    LastExecution = TableStorageHelper.DateTimeToNullableDateTimeOffset(entity.LastExecution),
-                    LastExecutionStart = TableStorageHelper.DateTimeToNullableDateTimeOffset(entity.LastExecutionStart)
+                    var maintenanceTask = new MaintenanceTask() { Id = entity.RowKey };
+                    CopyValues(entity, maintenanceTask);
+                    return maintenanceTask;
                 })
                 .ToList();
         }
@@ -189,13 +183,16 @@ namespace BackupManager.Tasks
         {
             var entity = CreateContext().GetEntity(_MaintenancePartitionKey, maintenanceTask.Id);
             if (entity != null)
-            {
-                maintenanceTask.Name = entity.Name;
-                maintenanceTask.Enabled = entity.Enabled;
-                maintenanceTask.RepeatEveryXMinutes = entity.RepeatEveryXMinutes;
-                maintenanceTask.LastExecution = TableStorageHelper.DateTimeToNullableDateTimeOffset(entity.LastExecution);
-                maintenanceTask.LastExecutionStart = TableStorageHelper.DateTimeToNullableDateTimeOffset(entity.LastExecutionStart);
-            }
+                CopyValues(entity, maintenanceTask);
+        }
+
+        private static void CopyValues(TaskEntity entity, MaintenanceTask maintenanceTask)
+        {
+            maintenanceTask.Name = entity.Name;
+            maintenanceTask.Enabled = entity.Enabled;
+            maintenanceTask.RepeatEveryXMinutes = entity.RepeatEveryXMinutes;
+            maintenanceTask.LastExecution = TableStorageHelper.DateTimeToNullableDateTimeOffset(entity.LastExecution);
+            maintenanceTask.LastExecutionStart = TableStorageHelper.DateTimeToNullableDateTimeOffset(entity.LastExecutionStart);
         }
 
         #endregion

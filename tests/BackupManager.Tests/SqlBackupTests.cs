@@ -103,17 +103,18 @@ namespace BackupManager.Tests
         }
 
         [Fact]
-        public void BackupOfAMissingDatabaseEndsInError()
+        public void BackupOfAMissingDatabaseLogsTheErrorAndWaitsForTheMaintenanceTask()
         {
             RegisterServer();
             string key = _Role.StorageAccount.Credentials.ExportBase64EncodedKey();
 
             _Service.CopyAndBackupToBlob(_Server, "nosuchdb", _Login, _Password, "devstoreaccount1", key, "missingdb", 2);
 
-            Assert.Equal("Backup Error", _Role.SqlProvider.ListDatabases(_Server).Single(d => d.Name == "nosuchdb").Status);
             var backup = _Role.SqlProvider.ListDatabaseBackups(_Server, "nosuchdb").OrderBy(b => b.Start).Last();
-            Assert.Equal("Backup Error", backup.Status);
-            Assert.Contains(_Role.SqlProvider.ListDatabaseBackupLogs(_Server, "nosuchdb", backup.Id), l => l.MessageCategory == "Error" && l.Exception.Contains("nosuchdb"));
+            Assert.Null(backup.Finish);
+            var logs = _Role.SqlProvider.ListDatabaseBackupLogs(_Server, "nosuchdb", backup.Id);
+            Assert.Contains(logs, l => l.MessageCategory == "Error" && l.Exception.Contains("nosuchdb"));
+            Assert.DoesNotContain(logs, l => l.MessageCategory == "DAC Message");
         }
 
         [Fact]

@@ -376,7 +376,6 @@ namespace BackupManager.Sql
             catch (Exception ex)
             {
                 InsertBackupLog(sqlDatabaseBackup, "Error", string.Format("Error copying database to '{0}'.", databaseCopy), storageAccount, ex);
-                throw;
             }
 
             return false;

@@ -61,7 +61,6 @@ namespace BackupManager.Tasks
                 Actions = Serialize(_ActionSerializer, task.Actions.OfType<SqlBackupTaskAction>()
                     .Select(a => (TaskAction)new SqlBackupTaskAction()
                     {
-                        LastBackup = a.LastBackup,
                         Database = a.Database == null ? null : new SqlDatabase() { Name = a.Database.Name, ServerId = a.Database.ServerId }
                     })
                     .ToList()),

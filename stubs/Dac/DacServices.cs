@@ -62,32 +62,32 @@ namespace Microsoft.SqlServer.Dac
                 conn.Open();
                 using (var zip = ZipFile.Open(packageFileName, ZipArchiveMode.Create))
                 {
-                var tables = new List<string>();
-                var cmd = conn.CreateCommand();
-                cmd.CommandText = "SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES";
-                using (var rdr = cmd.ExecuteReader())
-                    while (rdr.Read())
-                        tables.Add(rdr.GetString(0));
-
-                var model = new StringBuilder("<DataSchemaModel><Model>");
-                foreach (var table in tables)
-                {
-                    model.AppendFormat("<Element Type=\"SqlTable\" Name=\"[dbo].[{0}]\" />", table);
-                    cmd.CommandText = "SELECT * FROM [" + table.Replace("]", "]]") + "]";
+                    var tables = new List<string>();
+                    var cmd = conn.CreateCommand();
+                    cmd.CommandText = "SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES";
                     using (var rdr = cmd.ExecuteReader())
-                    using (var data = new StreamWriter(zip.CreateEntry("Data/dbo." + table + "/TableData-000-00000.BCP").Open()))
                         while (rdr.Read())
-                        {
-                            var values = new object[rdr.FieldCount];
-                            rdr.GetValues(values);
-                            data.WriteLine(string.Join("\t", values));
-                        }
-                    if (Message != null)
-                        Message(this, new DacMessageEventArgs { Message = new DacMessage { Message = "Exported table [dbo].[" + table + "]" } });
-                }
-                model.Append("</Model></DataSchemaModel>");
-                using (var writer = new StreamWriter(zip.CreateEntry("model.xml").Open()))
-                    writer.Write(model);
+                            tables.Add(rdr.GetString(0));
+
+                    var model = new StringBuilder("<DataSchemaModel><Model>");
+                    foreach (var table in tables)
+                    {
+                        model.AppendFormat("<Element Type=\"SqlTable\" Name=\"[dbo].[{0}]\" />", table);
+                        cmd.CommandText = "SELECT * FROM [" + table.Replace("]", "]]") + "]";
+                        using (var rdr = cmd.ExecuteReader())
+                        using (var data = new StreamWriter(zip.CreateEntry("Data/dbo." + table + "/TableData-000-00000.BCP").Open()))
+                            while (rdr.Read())
+                            {
+                                var values = new object[rdr.FieldCount];
+                                rdr.GetValues(values);
+                                data.WriteLine(string.Join("\t", values));
+                            }
+                        if (Message != null)
+                            Message(this, new DacMessageEventArgs { Message = new DacMessage { Message = "Exported table [dbo].[" + table + "]" } });
+                    }
+                    model.Append("</Model></DataSchemaModel>");
+                    using (var writer = new StreamWriter(zip.CreateEntry("model.xml").Open()))
+                        writer.Write(model);
                 }
             }
             Progress("Exporting data from database", DacOperationStatus.Completed);

@@ -51,9 +51,12 @@ namespace BackupManager.Tests
             running.LastExecutionStart = now.AddMinutes(-10);
             var stale = NewTask(ScheduleType.OneTime, now.AddHours(-3));
             stale.LastExecutionStart = now.AddHours(-2);
+            // Its server is no longer registered, so its action fails.
+            var failing = NewTask(ScheduleType.OneTime, now.AddHours(-1));
+            failing.Actions.Add(new SqlBackupTaskAction() { Database = new SqlDatabase() { Name = "sales", ServerId = Guid.NewGuid().ToString() } });
 
             var provider = new TaskProvider(_Role.StorageAccount);
-            var due = new[] { oneTime, dailyDue, weeklyToday, monthlyToday, stale };
+            var due = new[] { oneTime, dailyDue, weeklyToday, monthlyToday, stale, failing };
             var waiting = new[] { dailyWaiting, weeklyOtherDay, monthlyOtherMonth, disabled, running };
             foreach (var task in due.Concat(waiting))
                 provider.UpsertTask(task);
@@ -65,8 +68,8 @@ namespace BackupManager.Tests
                 Func<Task, Task> stored = task => provider.ListTasks().Single(t => t.Id == task.Id);
                 Assert.True(SpinWait.SpinUntil(() => due.All(t => stored(t).LastExecution.HasValue), TimeSpan.FromSeconds(60)));
                 var firstRun = stored(oneTime);
-                // The schedule keeps its last execution to the second.
-                Assert.InRange((firstRun.LastExecution.Value - firstRun.Schedules.Single().LastExecution.Value).TotalSeconds, 0, 1);
+                // The schedule keeps when the run started, to the second.
+                Assert.InRange((firstRun.LastExecutionStart.Value - firstRun.Schedules.Single().LastExecution.Value).TotalSeconds, 0, 0.999);
                 Thread.Sleep(2000);
 
                 Assert.Equal(firstRun.LastExecution, stored(oneTime).LastExecution);
@@ -75,6 +78,36 @@ namespace BackupManager.Tests
             finally
             {
                 manager.Stop();
+            }
+        }
+
+        [Fact]
+        public void StopThenStartKeepsOneSchedulerLoop()
+        {
+            var provider = new TaskProvider(_Role.StorageAccount);
+            var first = NewTask(ScheduleType.OneTime, DateTimeOffset.UtcNow.AddHours(-1));
+            first.Actions.Add(new SqlBackupTaskAction() { Database = new SqlDatabase() { Name = "sales", ServerId = Guid.NewGuid().ToString() } });
+            var second = NewTask(ScheduleType.OneTime, DateTimeOffset.UtcNow.AddHours(-1));
+            Func<Task, Task> stored = task => provider.ListTasks().Single(t => t.Id == task.Id);
+            provider.UpsertTask(first);
+
+            var manager = new TaskManager() { Interval = TimeSpan.FromSeconds(10) };
+            manager.Start();
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => stored(first).LastExecution.HasValue, TimeSpan.FromSeconds(60)));
+                provider.UpsertTask(second);
+                manager.Stop();
+                manager.Start();
+                Thread.Sleep(3000);
+
+                // The loop that ran the first task sleeps out its interval before the next pass.
+                Assert.Null(stored(second).LastExecution);
+            }
+            finally
+            {
+                manager.Stop();
+                provider.DeleteTask(second.Id);
             }
         }
 

@@ -140,6 +140,9 @@ namespace BackupManager.Tests
             }
 
             Assert.Single(BackupBlobs(container, "hr").Except(before));
+            // The schedule keeps when the run started (to the second), not when the backup finished.
+            var run = new TaskProvider(_Role.StorageAccount).ListTasks().Single(t => t.Id == task.Id);
+            Assert.InRange((run.LastExecutionStart.Value - run.Schedules.Single().LastExecution.Value).TotalSeconds, 0, 0.999);
             Assert.Equal("Backup Ready", _Role.SqlProvider.ListDatabases(_Server).Single(d => d.Name == "hr").Status);
         }
 

@@ -4,7 +4,7 @@ namespace BackupManager.Configuration
 {
     public class ConfigManager
     {
-        private static ConfigManager _Instance;
+        private static volatile ConfigManager _Instance;
 
         private ConfigManager()
         {
@@ -20,8 +20,9 @@ namespace BackupManager.Configuration
                     {
                         if (_Instance == null)
                         {
-                            _Instance = new ConfigManager();
-                            _Instance.Load();
+                            var instance = new ConfigManager();
+                            instance.Load();
+                            _Instance = instance;
                         }
                     }
                 }

@@ -336,7 +336,8 @@ namespace BackupManager.Sql
                     cmd2.CommandText = "SELECT dbs.state_desc FROM sys.databases as dbs WHERE dbs.name = @databaseName";
                     cmd2.Parameters.AddWithValue("@databaseName", databaseCopy);
                     bool copyReady = false;
-                    while(true)
+                    var copyDeadline = DateTime.UtcNow.AddHours(1);
+                    while(DateTime.UtcNow < copyDeadline)
                     {
                         string state = string.Empty;
                         using (SqlDataReader rdr = cmd2.ExecuteReader())
@@ -479,13 +480,26 @@ namespace BackupManager.Sql
                                 var bt = new BlobTransferHelper();
                                 bt.TransferCompleted += (sender1, e1) =>
                                 {
-                                    InsertBackupLog(sqlDatabaseBackup, "Blob Status", string.Format("Backup uploaded to blob '{0}'", blob.Uri), storageAccount);
-                                    File.Delete(backupFileName);
-                                    awaiter.Set();
+                                    try
+                                    {
+                                        if (e1.Error == null)
+                                        {
+                                            InsertBackupLog(sqlDatabaseBackup, "Blob Status", string.Format("Backup uploaded to blob '{0}'", blob.Uri), storageAccount);
+                                            backupUrl = blob.Uri.ToString();
+                                        }
+                                        else
+                                        {
+                                            InsertBackupLog(sqlDatabaseBackup, "Error", string.Format("Error uploading backup to blob '{0}'.", blob.Uri), storageAccount, e1.Error);
+                                        }
+                                        File.Delete(backupFileName);
+                                    }
+                                    finally
+                                    {
+                                        awaiter.Set();
+                                    }
                                 };
 
                                 bt.UploadBlobAsync(blob, backupFileName);
-                                backupUrl = blob.Uri.ToString();
 
                                 awaiter.WaitOne();
                             }

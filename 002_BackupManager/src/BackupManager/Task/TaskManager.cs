@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -42,11 +43,11 @@ namespace BackupManager.Tasks
             _Enabled = false;
         }
 
-        private async void _TimeManager_DoWork(object sender, DoWorkEventArgs e)
+        private void _TimeManager_DoWork(object sender, DoWorkEventArgs e)
         {
             while (_Enabled)
             {
-                await CheckTasks();
+                CheckTasks().Wait();
                 Thread.Sleep(Interval);
             }
 
@@ -96,8 +97,9 @@ namespace BackupManager.Tasks
 
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Trace.TraceError("Checking the tasks failed: {0}", ex);
             }
         }
 
@@ -130,16 +132,24 @@ namespace BackupManager.Tasks
                 taskProvider.RefreshTask(maintenanceTask);
                 maintenanceTask.LastExecutionStart = new DateTimeOffset(DateTime.UtcNow);
                 taskProvider.UpsertTask(maintenanceTask);
-                await Task.Factory.StartNew(() => 
+                try
                 {
-                    ExecuteAction(maintenanceTask);
-                });
+                    await Task.Factory.StartNew(() => 
+                    {
+                        ExecuteAction(maintenanceTask);
+                    });
+                }
+                catch (Exception ex)
+                {
+                    Trace.TraceError("Maintenance task '{0}' failed: {1}", maintenanceTask.Name, ex);
+                }
                 taskProvider.RefreshTask(maintenanceTask);
                 maintenanceTask.LastExecution = new DateTimeOffset(DateTime.UtcNow);
                 taskProvider.UpsertTask(maintenanceTask);
             }
-            catch
+            catch (Exception ex)
             {
+                Trace.TraceError("Maintenance task '{0}' failed: {1}", maintenanceTask.Name, ex);
             }
         }
 
@@ -183,18 +193,26 @@ namespace BackupManager.Tasks
                 taskProvider.UpsertTask(task);
                 foreach (var action in task.Actions)
                 {
-                    await Task.Factory.StartNew(() =>
+                    try
                     {
-                        ExecuteAction(task, schedule, action);
-                    });
+                        await Task.Factory.StartNew(() =>
+                        {
+                            ExecuteAction(task, schedule, action);
+                        });
+                    }
+                    catch (Exception ex)
+                    {
+                        Trace.TraceError("An action of task '{0}' failed: {1}", task.Name, ex);
+                    }
                 }
                 taskProvider.RefreshTask(task);
                 task.LastExecution = new DateTimeOffset(DateTime.UtcNow);
-                schedule.LastExecution = task.LastExecution;
+                schedule.LastExecution = task.LastExecutionStart;
                 taskProvider.UpsertTask(task);
             }
-            catch
+            catch (Exception ex)
             {
+                Trace.TraceError("Task '{0}' failed: {1}", task.Name, ex);
             }
             
         }

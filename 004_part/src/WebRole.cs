@@ -40,6 +40,7 @@ using Microsoft.WindowsAzure.ServiceRuntime;using System.Diagnostics;
                 TimeSpan.FromMinutes(15);
 
             dmc.Directories.DataSources.Add(AzureLocalStorageTraceListener.GetLogDirectory());
+            DiagnosticMonitor.Start("StorageConnectionString", dmc);
 
 
             InstallDacFramework();
@@ -91,8 +92,10 @@ using Microsoft.WindowsAzure.ServiceRuntime;using System.Diagnostics;
                 var arguments =
                     Environment.ExpandEnvironmentVariables(String.Format("/qn /i  \"{0}\" /l*v \"{0}.txt\"", msiPath));
 
-                Process p = Process.Start(command, arguments);
-                p.WaitForExit();
+                using (Process p = Process.Start(command, arguments))
+                {
+                    p.WaitForExit();
+                }
             }
             catch
             {

@@ -1,10 +1,13 @@
 // Stand-in for the Azure role runtime (Microsoft.WindowsAzure.ServiceRuntime, Diagnostics and
 // Configuration): the role host stand-in (stubs/RoleHost) hands RoleEnvironment the role's settings
-// and a folder for each local resource; diagnostics configuration is kept but transferred nowhere.
+// and a folder for each local resource; the diagnostic monitor copies the configured directories to
+// their blob containers in the storage account that its setting names, every scheduled transfer period.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.IO;
 using System.Threading;
+using Microsoft.WindowsAzure.Storage;
 
 namespace Microsoft.WindowsAzure.ServiceRuntime
 {
@@ -100,11 +103,42 @@ namespace Microsoft.WindowsAzure.Diagnostics
         public DirectoriesBufferConfiguration Directories { get; private set; }
     }
 
-    public static class DiagnosticMonitor
+    public class DiagnosticMonitor
     {
+        private static Timer _TransferTimer;
+
         public static DiagnosticMonitorConfiguration GetDefaultInitialConfiguration()
         {
             return new DiagnosticMonitorConfiguration();
+        }
+
+        public static DiagnosticMonitor Start(string diagnosticsStorageAccountConfigurationSettingName, DiagnosticMonitorConfiguration initialConfiguration)
+        {
+            var account = CloudStorageAccount.Parse(Microsoft.WindowsAzure.ServiceRuntime.RoleEnvironment.GetConfigurationSettingValue(diagnosticsStorageAccountConfigurationSettingName));
+            var directories = initialConfiguration.Directories;
+            _TransferTimer = new Timer(state => TransferDirectories(account, directories), null, directories.ScheduledTransferPeriod, directories.ScheduledTransferPeriod);
+            return new DiagnosticMonitor();
+        }
+
+        private static void TransferDirectories(CloudStorageAccount account, DirectoriesBufferConfiguration directories)
+        {
+            foreach (var directory in directories.DataSources)
+            {
+                try
+                {
+                    var container = account.CreateCloudBlobClient().GetContainerReference(directory.Container);
+                    container.CreateIfNotExists();
+                    foreach (string file in Directory.GetFiles(directory.Path, "*", SearchOption.AllDirectories))
+                    {
+                        using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                            container.GetBlockBlobReference(file.Substring(directory.Path.Length).TrimStart(Path.DirectorySeparatorChar)).UploadFromStream(stream);
+                    }
+                }
+                catch (Exception)
+                {
+                    // Tried again at the next transfer period.
+                }
+            }
         }
     }
 }

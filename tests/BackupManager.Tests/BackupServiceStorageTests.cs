@@ -125,5 +125,20 @@ namespace BackupManager.Tests
             _Service.DeleteSqlServer(server.Id);
             Assert.DoesNotContain(_Service.ListTasks(), t => t.Id == task.Id);
         }
+
+        [Fact]
+        public void EditingAScheduleDateOrTimeKeepsTheOtherAsShown()
+        {
+            // Stored with an offset other than this machine's, as when it was saved on the other side of a clock change.
+            var start = new DateTimeOffset(2026, 3, 1, 2, 30, 0, TimeSpan.FromHours(5));
+            var schedule = new Schedule() { ScheduleType = ScheduleType.Daily, Start = start };
+            Assert.Equal(start.LocalDateTime.Date, schedule.StartDate);
+
+            schedule.StartDate = new DateTime(2026, 3, 5);
+            Assert.Equal(start.LocalDateTime.TimeOfDay, schedule.StartTime.TimeOfDay);
+            schedule.StartTime = new DateTime(2000, 1, 1, 8, 15, 0);
+            Assert.Equal(new DateTime(2026, 3, 5, 8, 15, 0), schedule.StartTime);
+            Assert.Equal(new DateTime(2026, 3, 5), schedule.StartDate);
+        }
     }
 }

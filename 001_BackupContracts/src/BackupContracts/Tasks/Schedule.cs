@@ -53,14 +53,14 @@ namespace BackupContracts.Tasks
         }
         [XmlIgnore]
         public DateTime StartDate { 
-            get { return Start.Date; } 
-            set { Start = new DateTimeOffset(new DateTime(value.Year,value.Month,value.Day,Start.Hour,Start.Minute,Start.Second)); } 
+            get { return Start.LocalDateTime.Date; } 
+            set { Start = new DateTimeOffset(new DateTime(value.Year,value.Month,value.Day,Start.LocalDateTime.Hour,Start.LocalDateTime.Minute,Start.LocalDateTime.Second)); } 
         }
         [XmlIgnore]
         public DateTime StartTime
         {
             get { return Start.LocalDateTime; }
-            set { Start = new DateTimeOffset(new DateTime(Start.Year, Start.Month, Start.Day, value.Hour, value.Minute, value.Second)); }
+            set { Start = new DateTimeOffset(new DateTime(Start.LocalDateTime.Year, Start.LocalDateTime.Month, Start.LocalDateTime.Day, value.Hour, value.Minute, value.Second)); }
         }
 
         public string StartString

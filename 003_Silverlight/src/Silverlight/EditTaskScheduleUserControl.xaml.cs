@@ -22,6 +22,9 @@ namespace Silverlight
 
         void EditTaskScheduleUserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            var oldModel = e.OldValue as Schedule;
+            if (oldModel != null)
+                oldModel.PropertyChanged -= Model_PropertyChanged;
             if (Model != null) {
                 Model.PropertyChanged += new PropertyChangedEventHandler(Model_PropertyChanged);
                 UpdateScheduleTypeOptions();

@@ -174,6 +174,7 @@ namespace Silverlight.ViewModel
                 if(result == true)
                 {
                     SelectedTask = null;
+                    EditingTask = null;
                     await LoadTasksAsync();
                 }
                 else
@@ -341,13 +342,15 @@ namespace Silverlight.ViewModel
             {
                 lock (baseList)
                 {
+                    int index = 0;
                     foreach (var item in list)
                     {
-                        // Insert...
+                        // Insert, at the item's place in the list...
                         if (!baseList.Any(i => object.Equals(idSelector(i), idSelector(item))))
                         {
-                            baseList.Add(item);
+                            baseList.Insert(Math.Min(index, baseList.Count), item);
                         }
+                        index++;
                     }
                     foreach (var item in list)
                     {
@@ -450,7 +453,9 @@ namespace Silverlight.ViewModel
                 if(SetField(ref _SelectedBackup, value, () => SelectedBackup))
                 {
                     this.AllDatabaseBackupLogs.Clear();
-                    Update();
+                    // A refresh that is running loads the new backup's logs itself.
+                    if (IsRefreshEnabled)
+                        Update();
                 }
             }
         }
@@ -464,7 +469,9 @@ namespace Silverlight.ViewModel
                 if(SetField(ref _SelectedDatabase, value, () => SelectedDatabase))
                 {                    
                     this.AllDatabaseBackups.Clear();
-                    Update();
+                    // A refresh that is running loads the new database's backups itself.
+                    if (IsRefreshEnabled)
+                        Update();
                 }
             }
         }
@@ -505,7 +512,16 @@ namespace Silverlight.ViewModel
 
             foreach (var schedule in value.Schedules)
             {
-                returnValue.Schedules.Add(schedule);
+                returnValue.Schedules.Add(new Schedule()
+                {
+                    ScheduleType = schedule.ScheduleType,
+                    Start = schedule.Start,
+                    RecurEveryX = schedule.RecurEveryX,
+                    LastExecution = schedule.LastExecution,
+                    DaysOfWeekIds = schedule.DaysOfWeekIds,
+                    DaysIds = schedule.DaysIds,
+                    MonthsIds = schedule.MonthsIds
+                });
             }
 
             return returnValue;
@@ -585,9 +601,12 @@ namespace Silverlight.ViewModel
         private async void LoadSelectableDatabasesAsync()
         {
             this.SelectableDatabases.Clear();
-            if (this.SelectedServer != null)
+            var server = this.SelectedServer;
+            if (server != null)
             {
-                var databases = await BackupServiceDataSource.Instance.ListAllSqlDatabases(this.SelectedServer.Id);
+                var databases = await BackupServiceDataSource.Instance.ListAllSqlDatabases(server.Id);
+                if (server != this.SelectedServer)
+                    return;
                 foreach (var item in databases)
                 {
                     this.SelectableDatabases.Add(new SelectableSqlDatabase()

@@ -1,4 +1,4 @@
-// Role host stand-in: does the part of the Azure role host and IIS for the web role in 004_part.
+// Role host stand-in: does the part of the Azure role host and IIS for the web role in src/WebRole.
 // It gives RoleEnvironment the role's settings (ServiceConfiguration.cscfg) and a folder for each
 // local resource (ServiceDefinition.csdef), hosts the service that the role's .svc file names with
 // the role's own Web.config on a loopback port, calls WebRole.OnStart, runs Run, and calls OnStop

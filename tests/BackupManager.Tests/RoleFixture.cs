@@ -16,7 +16,7 @@ namespace BackupManager.Tests
             RepositoryRoot = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(RepositoryRoot, "BackupManager.slnx")))
                 RepositoryRoot = Path.GetDirectoryName(RepositoryRoot.TrimEnd(Path.DirectorySeparatorChar));
-            RoleDirectory = Path.Combine(RepositoryRoot, "004_part", "src");
+            RoleDirectory = Path.Combine(RepositoryRoot, "src", "WebRole");
             DataDirectory = Path.Combine(Path.GetTempPath(), "backupmanager-tests-" + Guid.NewGuid().ToString("N"));
             RoleHost.RoleHost.LoadRole(RoleDirectory, DataDirectory);
         }

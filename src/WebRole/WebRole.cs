@@ -1,13 +1,14 @@
-namespace WebRole{using System;
+using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using BackupManager;
 using BackupManager.Tasks;
 using Microsoft.WindowsAzure.Diagnostics;
-using Microsoft.WindowsAzure.ServiceRuntime;using System.Diagnostics;
+using Microsoft.WindowsAzure.ServiceRuntime;
 
-
+namespace WebRole
+{
     public class AzureLocalStorageTraceListener : XmlWriterTraceListener
     {
         public AzureLocalStorageTraceListener() : base(
@@ -24,7 +25,6 @@ using Microsoft.WindowsAzure.ServiceRuntime;using System.Diagnostics;
             dc.Path = RoleEnvironment.GetLocalResource("WebRole.svclog").RootPath;
             return dc;
         }
-
     }
 
     public class WebRole : RoleEntryPoint
@@ -33,8 +33,6 @@ using Microsoft.WindowsAzure.ServiceRuntime;using System.Diagnostics;
 
         public override bool OnStart()
         {
-
-
             var dmc = DiagnosticMonitor.GetDefaultInitialConfiguration();
             dmc.Directories.ScheduledTransferPeriod =
                 TimeSpan.FromMinutes(15);
@@ -42,9 +40,7 @@ using Microsoft.WindowsAzure.ServiceRuntime;using System.Diagnostics;
             dmc.Directories.DataSources.Add(AzureLocalStorageTraceListener.GetLogDirectory());
             DiagnosticMonitor.Start("StorageConnectionString", dmc);
 
-
             InstallDacFramework();
-
 
             return base.OnStart();
         }
@@ -57,7 +53,7 @@ using Microsoft.WindowsAzure.ServiceRuntime;using System.Diagnostics;
             {
                 Directory.CreateDirectory(setupPath);
             }
-                
+
             ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
 
             DownloadAndInstall(setupPath, "https://download.microsoft.com/download/4/B/1/4B1E9B0E-A4F3-4715-B417-31C82302A70A/ENU/x86/SQLSysClrTypes.msi");
@@ -80,8 +76,6 @@ using Microsoft.WindowsAzure.ServiceRuntime;using System.Diagnostics;
             }
 
             InstallMsiFile(filepath);
-
-
         }
 
         private void InstallMsiFile(string msiPath)
@@ -108,7 +102,6 @@ using Microsoft.WindowsAzure.ServiceRuntime;using System.Diagnostics;
             _TaskManager.Start();
 
             base.Run();
-
         }
 
         public override void OnStop()
@@ -118,5 +111,4 @@ using Microsoft.WindowsAzure.ServiceRuntime;using System.Diagnostics;
             base.OnStop();
         }
     }
-
 }

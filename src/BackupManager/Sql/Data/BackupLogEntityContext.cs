@@ -1,17 +1,17 @@
-    using Microsoft.WindowsAzure.Storage.Table;
+using Microsoft.WindowsAzure.Storage.Table;
 
-    namespace BackupManager.Sql.Data
+namespace BackupManager.Sql.Data
+{
+    public class BackupLogEntityContext : BackupManager.Storage.TableContextBase<BackupLogEntity>
     {
-        public class BackupLogEntityContext : BackupManager.Storage.TableContextBase<BackupLogEntity>
+        public BackupLogEntityContext(CloudTableClient cloudTableClient)
+            : base(cloudTableClient)
         {
-            public BackupLogEntityContext(CloudTableClient cloudTableClient)
-                : base(cloudTableClient)
-            {
-            }
+        }
 
-            public override string GetTableName()
-            {
-                return "backuplog";
-            }
+        public override string GetTableName()
+        {
+            return "backuplog";
         }
     }
+}

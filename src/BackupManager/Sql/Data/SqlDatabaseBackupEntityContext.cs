@@ -1,17 +1,17 @@
-    using Microsoft.WindowsAzure.Storage.Table;
+using Microsoft.WindowsAzure.Storage.Table;
 
-    namespace BackupManager.Sql.Data
+namespace BackupManager.Sql.Data
+{
+    public class SqlDatabaseBackupEntityContext : BackupManager.Storage.TableContextBase<SqlDatabaseBackupEntity>
     {
-        public class SqlDatabaseBackupEntityContext : BackupManager.Storage.TableContextBase<SqlDatabaseBackupEntity>
+        public SqlDatabaseBackupEntityContext(CloudTableClient cloudTableClient)
+            : base(cloudTableClient)
         {
-            public SqlDatabaseBackupEntityContext(CloudTableClient cloudTableClient)
-                : base(cloudTableClient)
-            {
-            }
+        }
 
-            public override string GetTableName()
-            {
-                return "sqldatabasebackups";
-            }
+        public override string GetTableName()
+        {
+            return "sqldatabasebackups";
         }
     }
+}

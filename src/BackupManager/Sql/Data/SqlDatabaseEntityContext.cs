@@ -1,17 +1,17 @@
-    using Microsoft.WindowsAzure.Storage.Table;
+using Microsoft.WindowsAzure.Storage.Table;
 
-    namespace BackupManager.Sql.Data
+namespace BackupManager.Sql.Data
+{
+    public class SqlDatabaseEntityContext : BackupManager.Storage.TableContextBase<SqlDatabaseEntity>
     {
-        public class SqlDatabaseEntityContext : BackupManager.Storage.TableContextBase<SqlDatabaseEntity>
+        public SqlDatabaseEntityContext(CloudTableClient cloudTableClient)
+            : base(cloudTableClient)
         {
-            public SqlDatabaseEntityContext(CloudTableClient cloudTableClient)
-                : base(cloudTableClient)
-            {
-            }
+        }
 
-            public override string GetTableName()
-            {
-                return "sqldatabases";
-            }
+        public override string GetTableName()
+        {
+            return "sqldatabases";
         }
     }
+}

@@ -1,12 +1,12 @@
-    using Microsoft.WindowsAzure.Storage.Table.DataServices;
+using Microsoft.WindowsAzure.Storage.Table.DataServices;
 
-    namespace BackupManager.Sql.Data
+namespace BackupManager.Sql.Data
+{
+    public class SqlServerEntity : TableServiceEntity
     {
-        public class SqlServerEntity : TableServiceEntity
-        {
-            public string Name { get; set; }
-            public string User { get; set; }
-            [BackupManager.Storage.DoNotUpdateIfIsNull]
-            public string Password { get; set; }
-        }
+        public string Name { get; set; }
+        public string User { get; set; }
+        [BackupManager.Storage.DoNotUpdateIfIsNull]
+        public string Password { get; set; }
     }
+}

@@ -1,18 +1,18 @@
-    using Microsoft.WindowsAzure.Storage.Table;
-    using BackupManager.Storage;
+using Microsoft.WindowsAzure.Storage.Table;
+using BackupManager.Storage;
 
-    namespace BackupManager.Sql.Data
+namespace BackupManager.Sql.Data
+{
+    public class SqlServerEntityContext : BackupManager.Storage.TableContextBase<SqlServerEntity>
     {
-        public class SqlServerEntityContext : BackupManager.Storage.TableContextBase<SqlServerEntity>
+        public SqlServerEntityContext(CloudTableClient cloudTableClient)
+            : base(cloudTableClient)
         {
-            public SqlServerEntityContext(CloudTableClient cloudTableClient)
-                : base(cloudTableClient)
-            {
-            }
+        }
 
-            public override string GetTableName()
-            {
-                return "sqlservers";
-            }
+        public override string GetTableName()
+        {
+            return "sqlservers";
         }
     }
+}

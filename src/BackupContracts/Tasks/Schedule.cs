@@ -33,7 +33,7 @@ namespace BackupContracts.Tasks
 
             Days = new ObservableCollection<SelectablePeriod>();
             for(int day = 1;day <= 31;day++)
-            Days.Add(new SelectablePeriod { Id = day, SelectablePeriodType = SelectablePeriodType.Day });
+                Days.Add(new SelectablePeriod { Id = day, SelectablePeriodType = SelectablePeriodType.Day });
 
             Months = new ObservableCollection<SelectablePeriod>();
             for (int month = 1; month <= 12; month++)
@@ -204,7 +204,7 @@ namespace BackupContracts.Tasks
                         return DateTimeFormatInfo.GetMonthName(Id);
                     case SelectablePeriodType.Day:
                     default:
-                        return Id.ToString(); ;
+                        return Id.ToString();
                 }
             }
         }

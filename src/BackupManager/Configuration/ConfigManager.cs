@@ -50,7 +50,7 @@ namespace BackupManager.Configuration
         public string CertificateServerName { get; set; }
 
         /// <summary>
-        /// Wazure Storage connection string.
+        /// Windows Azure Storage connection string.
         /// </summary>
         public string StorageConnectionString { get; set; }
 

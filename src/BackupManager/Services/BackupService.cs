@@ -15,7 +15,6 @@ namespace BackupManager.Services
 {
     public class BackupService : IBackupService
     {
-        // Sql Servers
         #region Sql Servers
 
         public void UpsertSqlServer(SqlServer sqlServer)
@@ -65,7 +64,7 @@ namespace BackupManager.Services
 
         private CloudStorageAccount GetStorageAccount()
         {
-            return global::Microsoft.WindowsAzure.Storage.CloudStorageAccount.Parse(ConfigManager.Instance.StorageConnectionString);
+            return CloudStorageAccount.Parse(ConfigManager.Instance.StorageConnectionString);
         }
 
         public void UpsertTask(BackupContracts.Tasks.Task task)
@@ -91,7 +90,7 @@ namespace BackupManager.Services
 
             List<Task> tasks = provider.ListTasks();
 
-            /// Fill sql database and server information
+            // Fill sql database and server information
             List<SqlServer> sqlServers = null;
             foreach (var task in tasks)
             {

@@ -20,7 +20,7 @@ namespace BackupManager.Sql
 {
     public class SqlDatabaseProvider
     {
-        private const string _PartiotionKey = "servers";
+        private const string _PartitionKey = "servers";
 
         private CloudStorageAccount _StorageAccount;
         private string _EncryptionKey;
@@ -38,7 +38,7 @@ namespace BackupManager.Sql
             var model = new SqlServerEntity()
             {
                 Name = server.Name,
-                PartitionKey = _PartiotionKey,
+                PartitionKey = _PartitionKey,
                 RowKey = server.Id,
                 User = server.User,
             };
@@ -104,7 +104,7 @@ namespace BackupManager.Sql
         public void DeleteServer(string serverId)
         {
             var context = new SqlServerEntityContext(_StorageAccount.CreateCloudTableClient());
-            context.Delete(_PartiotionKey, serverId);
+            context.Delete(_PartitionKey, serverId);
         }
 
         #region Database Backup
@@ -159,8 +159,6 @@ namespace BackupManager.Sql
 
         private SqlDatabaseBackupLog EntityToModel(BackupLogEntity e)
         {
-            var parts = e.PartitionKey.Split('|');
-
             SqlDatabaseBackupLog result = new SqlDatabaseBackupLog()
             {
                 Date = new DateTimeOffset(e.Timestamp),
@@ -174,7 +172,7 @@ namespace BackupManager.Sql
 
         #endregion
 
-        #region Model convertion
+        #region Model conversion
 
         public List<SqlDatabase> ListDatabases(string serverName)
         {
@@ -250,7 +248,7 @@ namespace BackupManager.Sql
         public List<SqlDatabase> FetchDatabases(string serverId)
         {
             var context = new SqlServerEntityContext(_StorageAccount.CreateCloudTableClient());
-            var serverEntity = context.GetEntity(_PartiotionKey, serverId);
+            var serverEntity = context.GetEntity(_PartitionKey, serverId);
             if (serverEntity != null)
             {
                 var server = EntityToModel(serverEntity);
@@ -647,7 +645,7 @@ namespace BackupManager.Sql
         public SqlServer GetServer(string serverId)
         {
             var context = new SqlServerEntityContext(_StorageAccount.CreateCloudTableClient());
-            var serverEntity = context.GetEntity(_PartiotionKey, serverId);
+            var serverEntity = context.GetEntity(_PartitionKey, serverId);
             if (serverEntity != null)
             {
                 var server = EntityToModel(serverEntity);

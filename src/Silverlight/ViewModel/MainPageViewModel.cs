@@ -97,7 +97,7 @@ namespace Silverlight.ViewModel
         {
             if (obj != null)
             {
-                var result = await BackupServiceDataSource.Instance.RemoveSqlServerAsync(obj as SqlServer);
+                await BackupServiceDataSource.Instance.RemoveSqlServerAsync(obj as SqlServer);
                 
                 AllServers.Remove(obj as SqlServer);
 
@@ -116,7 +116,7 @@ namespace Silverlight.ViewModel
 
             if (result != null)
             {
-                var r = await BackupServiceDataSource.Instance.SaveSqlServerAsync(result.SqlServer);
+                await BackupServiceDataSource.Instance.SaveSqlServerAsync(result.SqlServer);
 
                 AllServers.Add(result.SqlServer);
 
@@ -126,19 +126,19 @@ namespace Silverlight.ViewModel
 
         private async void OnEditSqlServerCommand(object obj)
         {
-            SqlServer edititngServer = obj as SqlServer;
+            SqlServer editingServer = obj as SqlServer;
             SqlServer editingCopy = new SqlServer()
             {
-                Id = edititngServer.Id,
-                Name = edititngServer.Name,
-                User = edititngServer.User
+                Id = editingServer.Id,
+                Name = editingServer.Name,
+                User = editingServer.User
             };
 
             var result = await EditSqlServerDialog.ShowModal(editingCopy);
 
             if (result != null)
             {
-                var r = await BackupServiceDataSource.Instance.SaveSqlServerAsync(result.SqlServer);
+                await BackupServiceDataSource.Instance.SaveSqlServerAsync(result.SqlServer);
 
                 await LoadAllServersAsync();
             }
@@ -377,9 +377,7 @@ namespace Silverlight.ViewModel
         {
             var retrieveResult = await BackupServiceDataSource.Instance.ListAllDatabasesAsync();            
 
-            var allResult = AllDatabases;
-
-            MergeLists(allResult, retrieveResult, (s) => string.Format("{0}|{1}", s.Server.Name, s.Name), (s1, s2) =>
+            MergeLists(AllDatabases, retrieveResult, (s) => string.Format("{0}|{1}", s.Server.Name, s.Name), (s1, s2) =>
                 {
                     s1.LastBackup = s2.LastBackup;
                     s1.Status = s2.Status;
@@ -393,9 +391,7 @@ namespace Silverlight.ViewModel
         {
             var result = await BackupServiceDataSource.Instance.ListAllTasksAsync();            
 
-            var allResult = AllTasks;
-
-            MergeLists(allResult, result, (s) => s.Id, (s1, s2) =>
+            MergeLists(AllTasks, result, (s) => s.Id, (s1, s2) =>
                 {
                     UpdateTask(s1, s2);
                 });            
@@ -417,9 +413,7 @@ namespace Silverlight.ViewModel
             {
                 var result = await BackupServiceDataSource.Instance.ListAllDatabaseBackupsAsync(SelectedDatabase.Server.Name, SelectedDatabase.Name);                
 
-                var allResult = AllDatabaseBackups;
-
-                MergeLists(allResult, result.OrderByDescending(b => b.Start), (s) => s.Id, (s1, s2) =>
+                MergeLists(AllDatabaseBackups, result.OrderByDescending(b => b.Start), (s) => s.Id, (s1, s2) =>
                     {
                         s1.Start = s2.Start;
                         s1.Finish = s2.Finish;
@@ -437,9 +431,7 @@ namespace Silverlight.ViewModel
             {
                 var result = await BackupServiceDataSource.Instance.ListAllDatabaseBackupLogsAsync(SelectedBackup.Database.Server.Name, SelectedBackup.Database.Name, SelectedBackup.Id);                
 
-                var allResult = AllDatabaseBackupLogs;
-
-                MergeLists(allResult, result.OrderByDescending(b => b.Date), (s) => s.Id, (s1, s2) =>
+                MergeLists(AllDatabaseBackupLogs, result.OrderByDescending(b => b.Date), (s) => s.Id, (s1, s2) =>
                 {});
             }
         }
@@ -578,9 +570,7 @@ namespace Silverlight.ViewModel
         {
             var retrieveResult = await BackupServiceDataSource.Instance.ListAllServersAsync();            
 
-            var allResult = AllServers;
-
-            MergeLists(allResult, retrieveResult, (s) => s.Id, (s1, s2) =>
+            MergeLists(AllServers, retrieveResult, (s) => s.Id, (s1, s2) =>
                 {
                     s1.Name = s2.Name;
                     s1.User = s2.User;

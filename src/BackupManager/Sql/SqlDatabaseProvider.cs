@@ -90,7 +90,7 @@ namespace BackupManager.Sql
             var server = ListServers().FirstOrDefault(s => s.Name.Equals(serverName));
             SqlDatabase model = new SqlDatabase
             {
-                LastBackup = default(DateTimeOffset?),
+                LastBackup = null,
                 Name = databaseName,
                 Server = server,
                 ServerId = server == null ? null : server.Id
